@@ -1,0 +1,426 @@
+using System;
+using UnityEngine;
+using System.Linq;
+using System.Collections.Generic;
+
+/// <summary>
+/// Runs the round cycle: state 0 picks the demon's target, 1 opens input, 2 resolves the round and
+/// plays the demon's sequence. Each state lasts roundLength seconds.
+/// </summary>
+public class GameManagerBehaviour : MonoBehaviour {
+
+    public int Round = 1;
+    /// <summary>
+    /// Advances 0 to 1 to 2, then wraps to 0 with Round++, in RoundStateHouseKeeping.
+    /// </summary>
+    public int RoundState; // 0 is Demon/Target selection, 1 is hotkey, 2 is update
+    public float roundLength= 0.03f ;
+    public float currentRoundStateTimer;
+
+    protected bool gameStarted = true;
+    protected bool haveSetKeyTarget;
+
+    public RitualGame.WizardBehaviour[] wizards;
+
+    public RitualGame.DemonBehaviour demon;
+
+    protected string[] keys  = {"X", "Y", "A", "B"};
+
+    private int currentKeyDemonShown;
+
+    public PlayerStateBehaviour[] Players;
+
+    public DemonStateBehaviour Enemy;
+
+    private PlayerAIBehaviour ai;
+
+    public AudioClip wizardThrowFireball;
+    public AudioClip demonThrowFireball;
+
+    public AudioClip wizardGrunt1;
+    public AudioClip monsterGrunt;
+
+    public AudioClip wizardHeal;
+    public AudioClip monsterHeal;
+
+    public AudioClip wizardScream;
+    public AudioClip demonDies;
+    public AudioClip wizardDies;
+    // Use this for initialization
+    private void Start()
+    {
+        StartGame();
+    }
+	
+	// Update is called once per frame
+	private void FixedUpdate () {
+        // Runs in FixedUpdate, where Time.deltaTime equals the fixed timestep.
+        currentRoundStateTimer -= Time.deltaTime;
+        if (gameStarted)
+        {
+            // Input is mapped before the round step, so presses made this tick count before any
+            // lock change below.
+            MapInput();
+            HandleRound();
+        }
+
+    }
+    
+    /// <summary>
+    /// Maps each player a buttons pressed and lockout action is already taken for this step
+    /// </summary>
+    private void MapInput()
+    {
+        // wizards and Players are matched by index, so both arrays need at least as many entries
+        // as wizards.
+        for (var i = 0; i < wizards.Length; i++)
+        {
+            var wizard = wizards[i];
+            var player = Players[i];
+            if (player.Health <= 0)
+                continue;
+            // emptyKey forces a release between presses, so holding a button adds its letter only
+            // once.
+            if (!player.lockKey && player.emptyKey && !string.IsNullOrEmpty(wizard.ButtonPressed))
+            {
+                var keySegments = Enemy.KeyToPressToDamage.ToCharArray();
+                // Same length per key as the demon's display, scaled by 0.3: with 3 s and 3 keys,
+                // 0.3 s.
+                var timeIteration = roundLength / keySegments.Length * 0.3f;
+                player.currentKeyPressed += wizard.ButtonPressed;                
+                wizard.ShowButton(wizard.ButtonPressed, timeIteration);
+                player.emptyKey = false;
+            }
+                
+            if (!player.lockKey && string.IsNullOrEmpty(wizard.ButtonPressed))
+                player.emptyKey = true;
+            
+            if (player.lockTarget)
+                continue;
+
+            // 0 is the neutral stick and aims at the demon; 1–4 pick Players[0..3] by direction.
+            if (wizard.StickPosition == 0)
+            {                
+                player.SetTargetDemon();
+                wizard.PointAtTarget(0);
+            }
+            else
+            {
+                player.SetTargetPlayer(Players[wizard.StickPosition - 1]);
+                wizard.PointAtTarget(wizard.StickPosition);
+            }            
+        }
+    }
+
+    private void HandleRound()
+    {
+        SetupRound();
+        HandleRoundSteps();        
+    }
+
+    private void HandleRoundSteps()
+    {
+        // The timer is also decreased in FixedUpdate, so each state lasts about half of
+        // roundLength.
+        currentRoundStateTimer -= Time.deltaTime;
+        if (currentRoundStateTimer <= 0f)
+        {
+            if (RoundState == 0)
+            {
+                foreach (var player in Players)
+                {
+                    player.lockKey = true;
+                    player.lockTarget = false;
+                }
+
+                // Only living players can be the demon's target; when none are alive, Range(0, 0)
+                // returns 0 and ElementAt throws.
+                var living = Players.Where(p => p.Health > 0).ToArray();
+                var r = UnityEngine.Random.Range(0, living.Count());
+                Enemy.Targets = new List<PlayerStateBehaviour> {living.ElementAt(r)};
+            }
+
+            if (RoundState == 1)
+            {
+                for (var i = 0; i < wizards.Length; i++)
+                {
+                    if (Players[i].isAI)
+                    {
+                        // GetPlayerTarget returns a 0-based index, where 0 means the demon, so
+                        // Players[0] can never be chosen as a heal target.
+                        var target = GetPlayerTarget(Players[i], Enemy, Players);
+                        if (target == 0)
+                            Players[i].isTargetingDemon = true;
+                        else                            
+                            Players[i].Target = Players[target];
+                        
+                    }
+                    else
+                    {
+                        Players[i].lockTarget = false;
+                        if (Players[i].isTargetingDemon)
+                            wizards[i].PointAtTarget(0);
+                        else                            
+                            Players[i].wizard.PointAtTarget(IndexOfPlayer(Players[i].Target));
+                        
+                    }
+                }
+            }
+
+            // A second block for state 1 runs after the first and unlocks input, then fills in the
+            // AI players' answers.
+            if (RoundState == 1)
+            {
+                foreach (var player in Players)
+                {
+                    player.lockTarget = false;
+                    player.lockKey = false;
+
+                    if (!player.isAI)
+                        continue;
+                    // AI input is set in one go when the input window opens; it always has either
+                    // the full sequence or one random key.
+                    player.currentKeyPressed = GetPlayerKeyInput(Enemy.KeyToPressToDamage);
+                }
+            }
+
+            if (RoundState == 2)
+            {
+                foreach (var player in Players)
+                {
+                    player.lockKey = true;
+                    player.lockTarget = false;
+                }
+
+                RoundUpdate();
+            }
+
+
+            RoundStateHouseKeeping();
+        }
+
+        if (RoundState == 2)
+        {            
+            // Works out which key of the sequence is due from the time that has passed in state 2.
+            var segments = Enemy.KeyToPressToDamage.ToCharArray();
+            var timeSegment = roundLength / segments.Length;
+            var i = segments.Length;
+
+            // With 3 s and 3 keys, 1.2 s elapsed gives segment 1.
+            var segment = (int) (i * Math.Abs(currentRoundStateTimer - roundLength) / roundLength);
+
+
+            // currentKeyDemonShown stops the same key from being redrawn each tick; segment < i
+            // guards against passing the end once time runs out.
+            if (currentKeyDemonShown != segment && segment < i)
+            {
+                Enemy.Demon.ClearButton();
+                Enemy.Demon.ShowButton(segments[segment].ToString(), (float) (timeSegment * 0.95));
+                currentKeyDemonShown = segment;
+            }
+        }
+    }
+
+    private void SetupRound()
+    {
+        if (RoundState == 0 && !haveSetKeyTarget)
+        {
+            Enemy.KeyToPressToDamage = string.Empty;
+            // Round 1–2 gives 1 key, 3–5 gives 2, and so on; i < 5 caps the sequence at 5 keys.
+            for (var i = 0; i <= Math.Abs(Round/3); i++)
+            {
+                if (i < 5)
+                    Enemy.KeyToPressToDamage += keys[UnityEngine.Random.Range(0, 4)];
+            }
+            // The sequence is built once per round and is reset in RoundUpdate.
+            haveSetKeyTarget = true;
+
+            // -1 ensures the first key counts as new when display starts.
+            currentKeyDemonShown = -1;
+        }
+    }
+    
+    /// <summary>
+    /// The rose side effects update
+    /// </summary>
+    private void RoundUpdate()
+    {
+        foreach (var player in Players)
+        {
+            if (player.Health > 0)
+            {
+                // if targeting demon and have correct sequence
+                if (player.isTargetingDemon)
+                {
+                    if (player.currentKeyPressed == Enemy.KeyToPressToDamage)
+                    {
+                        // Damage
+                        player.wizard.ShootAtTarget(0);
+                        AudioSource p = player.wizard.gameObject.GetComponent<AudioSource>();
+                        p.PlayOneShot(wizardThrowFireball);
+
+                        Enemy.TakeDamage(player.Damage);
+                        Enemy.Demon.TakeDamage();
+                    }
+                    else
+                    {
+                        // heal the demon
+                        player.wizard.HealAtTarget(0);
+                        Enemy.Heal(player.Damage*2);
+                        Enemy.Demon.TakeHeal();
+                        AudioSource m = Enemy.Demon.gameObject.GetComponent<AudioSource>();
+                        int r = UnityEngine.Random.Range(0, 10);
+                        // Range(0, 10) tops out at 9, so this heal sound never plays.
+                        if (r > 9)
+                        {
+                            m.PlayOneShot(monsterHeal);
+                        }
+                    }
+                }                
+                else // Players[i].isTargetingDemon == false
+                {
+                    if (player.currentKeyPressed == Enemy.KeyToPressToDamage)
+                    {
+                        // heal player
+                        player.wizard.HealAtTarget(IndexOfPlayer(player.Target));
+                        player.Target.Heal(player.Damage);
+                        AudioSource h = player.Target.wizard.gameObject.GetComponent<AudioSource>();
+                        h.PlayOneShot(wizardHeal);
+                    }
+                    else
+                    {
+                        // damage player
+                        player.wizard.ShootAtTarget(IndexOfPlayer(player.Target));
+                        player.Target.TakeDamage(player.Damage);
+                        AudioSource h = player.Target.wizard.gameObject.GetComponent<AudioSource>();
+                        h.PlayOneShot(wizardScream);
+                    }
+                }
+            }
+            else
+            {
+                // hasDied makes the death sound play only on the first round a player is found
+                // dead.
+                if (!player.hasDied)
+                {
+                    AudioSource p = player.wizard.gameObject.GetComponent<AudioSource>();
+                    p.PlayOneShot(wizardDies);
+                }
+                player.hasDied = true;
+            }
+        }
+
+        foreach (var player in Players)
+        {
+            player.currentKeyPressed = string.Empty;
+            // Targets reset to the demon each round; a player must hold the stick again to aim at
+            // an ally.
+            player.SetTargetDemon();
+        }
+
+        haveSetKeyTarget = false;
+
+        if (Enemy.Health > 0)
+        {
+            foreach (var target in Enemy.Targets)
+            {
+                Enemy.Demon.ShootAtTarget(IndexOfPlayer(target));
+                // Aims at the first target even when iterating others; with one target these
+                // match.
+                Enemy.Demon.PointAtTarget(IndexOfPlayer(Enemy.Targets[0]));
+                target.TakeDamage(Enemy.Damage);
+            }
+        }
+        else
+        {
+            if (!Enemy.hasDied)
+            {
+                AudioSource p = Enemy.Demon.gameObject.GetComponent<AudioSource>();
+                p.PlayOneShot(demonDies);
+            }
+            Enemy.hasDied = true;
+
+        }
+    }
+
+    private int IndexOfPlayer(PlayerStateBehaviour player)
+    {
+        // Returns a 1-based index for the wizard and demon aim methods; a player not in the array
+        // gives 0, which means the demon.
+        return Array.IndexOf(Players, player) + 1;
+    }
+
+    void RoundStateHouseKeeping()
+    {
+        RoundState++;
+        // Each state gets a full roundLength.
+        currentRoundStateTimer = roundLength;
+        if (RoundState >= 3)
+        {
+            Round++;
+            RoundState = 0;
+            currentRoundStateTimer = roundLength;
+            foreach (var player in Players)
+            {
+                // Clears the wizards' shown presses before the next round begins.
+                player.wizard.ClearBilboard();
+            }
+            Enemy.Demon.ClearButton();
+        }
+    }
+
+    public void StartGame()
+    {
+        // Overrides any inspector value for roundLength.
+        roundLength = 3f;
+        ai = gameObject.GetComponent<PlayerAIBehaviour>();
+        for (var i = 0; i < wizards.Length; i++)
+        {
+            Players[i].wizard = wizards[i];
+            Players[i].wizard.HealthBar.SetValue(Players[i].Health);
+        }
+        Enemy.Demon = demon;
+        Enemy.Demon.HealthBar.SetValue(Enemy.Health);
+        
+        gameStarted = true;
+        Round = 1;
+
+        currentRoundStateTimer = roundLength;
+
+        currentKeyDemonShown = -1;
+    }
+    
+    /// <summary>
+    /// Returns the 0-based index of the lowest-health player when it is at or below 2, otherwise 0
+    /// for the demon. Ties keep the earliest index, and a result of 0 is ambiguous with Players[0].
+    /// </summary>
+    public int GetPlayerTarget(PlayerStateBehaviour player, DemonStateBehaviour demon, PlayerStateBehaviour[] players)
+    {
+        var target = 0;
+        // The 99 is overwritten at once by players[0].Health.
+        var healthCalc = (float)99;
+        healthCalc = players[0].Health;
+
+        for (var i = 0; i < players.Length; i++)
+        {
+            if (players[i].Health < healthCalc)
+            {
+                target = i;
+                healthCalc = players[i].Health;
+            }
+        }
+
+        if (healthCalc <= 2)
+            return target;
+        return 0; //demon hp is 20
+    }
+
+    public string GetPlayerKeyInput(string target)
+    {
+        string[] c = {"X", "Y", "A", "B"};
+        //to make a little less random and more informed
+        if (UnityEngine.Random.Range(0, 100) <= 80) 
+            return target;
+        return c[UnityEngine.Random.Range(0, 4)];
+    }
+}

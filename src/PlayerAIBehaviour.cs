@@ -1,0 +1,49 @@
+using UnityEngine;
+
+/// <summary>
+/// Same targeting and input rules as the copies in GameManagerBehaviour.
+/// </summary>
+public class PlayerAIBehaviour : MonoBehaviour {
+
+
+    // Use this for initialization
+    void Start () {
+    
+    }
+    
+    // Update is called once per frame
+    void Update () {
+    
+    }
+
+    /// <summary>
+    /// Returns a 0-based index; see the copy in GameManagerBehaviour for the tie and index-0 rules.
+    /// </summary>
+    public int GetPlayerTarget(PlayerStateBehaviour player, DemonStateBehaviour demon, PlayerStateBehaviour[] players) {
+        int target = 0;
+        float healthCalc = 99;
+        healthCalc = players[0].Health;
+
+        for (int i=0;i<players.Length;i++) {
+            if (players[i].Health < healthCalc) {
+                target = i;
+                healthCalc = players[i].Health;
+            }
+        }
+
+        if (healthCalc <= 2)
+            return target;
+        else
+            return 0; //demon hp is 20
+    }
+
+    public string GetPlayerKeyInput(string target) {
+        string[] cs = new string[]{"X", "Y", "A", "B"};
+        // Range(0, 100) with <= 80 gives an 81% chance of the full correct sequence.
+        if (Random.Range(0, 100) <= 80) //to make a little less random and more informed
+            return target;
+        else
+            return cs[Random.Range(0, 4)];
+    }
+
+}
