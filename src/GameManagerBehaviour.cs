@@ -120,9 +120,6 @@ public class GameManagerBehaviour : MonoBehaviour {
 
     private void HandleRoundSteps()
     {
-        // The timer is also decreased in FixedUpdate, so each state lasts about half of
-        // roundLength.
-        currentRoundStateTimer -= Time.deltaTime;
         if (currentRoundStateTimer <= 0f)
         {
             if (RoundState == 0)
@@ -133,11 +130,10 @@ public class GameManagerBehaviour : MonoBehaviour {
                     player.lockTarget = false;
                 }
 
-                // Only living players can be the demon's target; when none are alive, Range(0, 0)
-                // returns 0 and ElementAt throws.
+                // Only living players can be the demon's target; when none are alive, it has none.
                 var living = Players.Where(p => p.Health > 0).ToArray();
                 var r = UnityEngine.Random.Range(0, living.Count());
-                Enemy.Targets = new List<PlayerStateBehaviour> {living.ElementAt(r)};
+                Enemy.Targets = living.Skip(r).Take(1).ToList();
             }
 
             if (RoundState == 1)
@@ -146,13 +142,12 @@ public class GameManagerBehaviour : MonoBehaviour {
                 {
                     if (Players[i].isAI)
                     {
-                        // GetPlayerTarget returns a 0-based index, where 0 means the demon, so
-                        // Players[0] can never be chosen as a heal target.
+                        // GetPlayerTarget returns 0 for the demon, or k for Players[k - 1].
                         var target = GetPlayerTarget(Players[i], Enemy, Players);
                         if (target == 0)
                             Players[i].isTargetingDemon = true;
                         else                            
-                            Players[i].Target = Players[target];
+                            Players[i].SetTargetPlayer(Players[target - 1]);
                         
                     }
                     else
@@ -167,13 +162,13 @@ public class GameManagerBehaviour : MonoBehaviour {
                 }
             }
 
-            // A second block for state 1 runs after the first and unlocks input, then fills in the
-            // AI players' answers.
+            // A second block for state 1 runs after the first and unlocks input, but for the AI
+            // players' aim, which holds until the round resolves, then fills in their answers.
             if (RoundState == 1)
             {
                 foreach (var player in Players)
                 {
-                    player.lockTarget = false;
+                    player.lockTarget = player.isAI;
                     player.lockKey = false;
 
                     if (!player.isAI)
@@ -270,8 +265,8 @@ public class GameManagerBehaviour : MonoBehaviour {
                         Enemy.Demon.TakeHeal();
                         AudioSource m = Enemy.Demon.gameObject.GetComponent<AudioSource>();
                         int r = UnityEngine.Random.Range(0, 10);
-                        // Range(0, 10) tops out at 9, so this heal sound never plays.
-                        if (r > 9)
+                        // Range(0, 10) tops out at 9, so this heal sound plays on one heal in ten.
+                        if (r > 8)
                         {
                             m.PlayOneShot(monsterHeal);
                         }
@@ -391,12 +386,12 @@ public class GameManagerBehaviour : MonoBehaviour {
     }
     
     /// <summary>
-    /// Returns the 0-based index of the lowest-health player when it is at or below 2, otherwise 0
-    /// for the demon. Ties keep the earliest index, and a result of 0 is ambiguous with Players[0].
+    /// Returns k for the lowest-health player, players[k - 1], when it is at or below 2, otherwise 0
+    /// for the demon. Ties keep the earliest player.
     /// </summary>
     public int GetPlayerTarget(PlayerStateBehaviour player, DemonStateBehaviour demon, PlayerStateBehaviour[] players)
     {
-        var target = 0;
+        var target = 1;
         // The 99 is overwritten at once by players[0].Health.
         var healthCalc = (float)99;
         healthCalc = players[0].Health;
@@ -405,7 +400,7 @@ public class GameManagerBehaviour : MonoBehaviour {
         {
             if (players[i].Health < healthCalc)
             {
-                target = i;
+                target = i + 1;
                 healthCalc = players[i].Health;
             }
         }

@@ -17,16 +17,16 @@ public class PlayerAIBehaviour : MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns a 0-based index; see the copy in GameManagerBehaviour for the tie and index-0 rules.
+    /// Returns 0 for the demon, or k for players[k - 1]; see the copy in GameManagerBehaviour.
     /// </summary>
     public int GetPlayerTarget(PlayerStateBehaviour player, DemonStateBehaviour demon, PlayerStateBehaviour[] players) {
-        int target = 0;
+        int target = 1;
         float healthCalc = 99;
         healthCalc = players[0].Health;
 
         for (int i=0;i<players.Length;i++) {
             if (players[i].Health < healthCalc) {
-                target = i;
+                target = i + 1;
                 healthCalc = players[i].Health;
             }
         }
