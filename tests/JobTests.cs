@@ -52,6 +52,84 @@ public class JobTests
         Assert.Equal(new[] {1, 2, 2, 2, 3, 3, 3, 4, 4, 4, 5, 5, 5, 5}, lengths);
     }
 
+    // J3
+    [Fact]
+    public void TheDemonShowsEachKeyOfItsSequenceForAnEqualShareOfTheState()
+    {
+        UnityEngine.Random.InitState(3);
+        var game = Start();
+        StepUntil(() => game.Round == 3 && game.RoundState == 2);
+        var keys = game.Enemy.KeyToPressToDamage.Select(key => key.ToString()).ToArray();
+        Assert.NotEqual(keys[0], keys[1]);
+
+        var shown = new List<string>();
+        for (; game.RoundState == 2; Engine.Step())
+            shown.Add(Scene.Shown(game.demon.transform));
+        Assert.Equal(keys, shown.Distinct());
+        Assert.InRange(shown.Count(key => key == keys[0]), 74, 76);
+    }
+
+    // J4, with a press held for many frames counting once
+    [Fact]
+    public void ButtonsAreTakenOnceAPressInTheInputWindowOnly()
+    {
+        var game = Start();
+        StepUntil(() => game.RoundState == 1);
+        Press("P1 A", 5);
+        StepUntil(() => game.RoundState == 2);
+        game.Players[1].Health = 0;
+        Press("P1 A", 50);
+        Press("P1 B", 2);
+        Press("P2 X", 2);
+
+        Assert.Equal("AB", game.Players[0].currentKeyPressed);
+        Assert.Equal("B", Scene.Shown(game.wizards[0].transform));
+        Assert.True(string.IsNullOrEmpty(game.Players[1].currentKeyPressed));
+    }
+
+    // J5, with a diagonal stick aiming at the demon
+    [Fact]
+    public void TheStickAimsAtAnAllyAndTheWizardTurnsToIt()
+    {
+        var game = Start();
+        var p2 = game.wizards[1].transform;
+        var p3 = game.wizards[2].transform;
+        Input.SetAxis("P3 H", 1f);
+        Step(40);
+
+        Assert.Same(game.Players[1], game.Players[2].Target);
+        AssertTurned(Quaternion.LookRotation(Vector3.ProjectOnPlane(p2.position * 0.95f - p3.position, Vector3.up), Vector3.up),
+            p3.Find("Wizard Body").localRotation);
+        Assert.Equal(p2.position.x, p3.Find("CrossHair").position.x, 2);
+        Assert.Equal(p2.position.z, p3.Find("CrossHair").position.z, 2);
+
+        Input.SetAxis("P3 V", 1f);
+        Engine.Step();
+        Assert.True(game.Players[2].isTargetingDemon);
+    }
+
+    // J6, with a wrong sequence at the demon healing it by twice the damage
+    [Fact]
+    public void RightAndWrongSequencesHitOrHealTheirTargets()
+    {
+        var game = Start();
+        Input.SetAxis("P3 H", 1f);
+        Input.SetAxis("P4 V", 1f);
+        // P1 at the demon and P3 at P2 enter the sequence; P2 at the demon and P4 at P1 enter nothing.
+        var heard = Heard(() => PlayRound(game, "P1", "P3"));
+
+        var health = new[] {2, 4, 3, 3};
+        health[Array.IndexOf(game.Players, game.Enemy.Targets[0])]--;
+        Assert.Equal(health, game.Players.Select(p => p.Health));
+        Assert.Equal(21, game.Enemy.Health);
+        Assert.Equal(new[] {"Attack Demon", "Attack P1", "Dark " + game.Enemy.Targets[0].PlayerName, "Heal Demon", "Heal P2"},
+            UnityEngine.Object.FindObjectsOfType<ProjectileBehaviour>().Select(p => p.name + " " + p.target.name).OrderBy(p => p));
+        Assert.Contains("sound wizardThrowFireball from P1", heard);
+        Assert.Contains("sound wizardHeal from P2", heard);
+        Assert.Contains("sound wizardScream from P1", heard);
+        Assert.Contains(game.wizards[1].transform.position, Named("HealExplo").Select(e => e.position));
+    }
+
     // J7, with each death sound played once, the demon's heal sound now and then, and rounds that
     // go on when nobody is alive
     [Fact]
@@ -62,7 +140,7 @@ public class JobTests
         StepUntil(() => game.Round == 2);
         var target = Assert.Single(game.Enemy.Targets);
         Assert.Equal(2, target.Health);
-        Assert.Same(target.wizard.transform, Assert.Single(Projectiles("Dark")).target);
+        Assert.Same(target.wizard.transform, Assert.Single(Named("Dark")).GetComponent<ProjectileBehaviour>().target);
 
         var heard = Heard(() =>
         {
@@ -75,10 +153,27 @@ public class JobTests
         Assert.All(game.Players, p =>
         {
             Assert.False(p.wizard.gameObject.activeSelf);
-            Assert.Contains(p.wizard.transform.position, Explosions("DeathExplo").Select(e => e.position));
+            Assert.Contains(p.wizard.transform.position, Named("DeathExplo").Select(e => e.position));
             Assert.Equal(1, heard.Split('\n').Count(line => line == "sound wizardDies from " + p.PlayerName));
         });
         Assert.Contains("sound monsterHeal from Demon", heard);
+    }
+
+    // J7: a dead demon stops attacking, and its death sound plays once
+    [Fact]
+    public void ADeadDemonStopsAttacking()
+    {
+        var game = Start();
+        game.Enemy.Health = 1;
+        var heard = Heard(() =>
+        {
+            PlayRound(game, "P1", "P2", "P3", "P4");
+            PlayRound(game, "P1", "P2", "P3", "P4");
+        });
+
+        Assert.All(game.Players, p => Assert.Equal(3, p.Health));
+        Assert.Equal(1, heard.Split('\n').Count(line => line == "sound demonDies from Demon"));
+        Assert.Contains(game.demon.transform.position, Named("DeathExplo").Select(e => e.position));
     }
 
     // J8, with PlayerAIBehaviour's copy of the rule
@@ -98,6 +193,81 @@ public class JobTests
         Assert.True(weakest.Health > 2);
     }
 
+    // J9
+    [Fact]
+    public void HealthBarsPlaceTheirCrystalsOnAnEllipseAndLightTheFirstValue()
+    {
+        var game = Start();
+        StepUntil(() => game.Round == 2);
+        var bar = game.Enemy.Targets[0].wizard.HealthBar;
+        var crystals = bar.transform.Cast<Transform>().ToArray();
+
+        Assert.Equal(3, crystals.Length);
+        for (var i = 0; i < crystals.Length; i++)
+        {
+            var angle = 2 * Mathf.PI / 3 * i;
+            var offset = crystals[i].position - bar.transform.position;
+            Assert.Equal(Mathf.Sin(angle) * bar.xRad, offset.x, 3);
+            Assert.Equal(-Mathf.Cos(angle) * bar.zRad, offset.z, 3);
+            AssertTurned(Quaternion.LookRotation(offset, Vector3.up), crystals[i].localRotation);
+            Assert.Equal(i < 2 ? 0.2f : 0.03f, crystals[i].Find("Model").GetComponent<MeshRenderer>().material.GetColor("_TintColor").a);
+        }
+    }
+
+    // J10
+    [Fact]
+    public void TheCrosshairEasesToItsTargetAndProjectilesFlyToTheirs()
+    {
+        var game = Start();
+        // P1 stands at (0, 0, 6) and aims at the demon at the origin from its start.
+        var wizard = game.wizards[0].transform;
+        var crossHair = wizard.Find("CrossHair");
+        Assert.Equal(4.8f, crossHair.position.z, 3);
+        Engine.Step();
+        Assert.Equal(3.84f, crossHair.position.z, 3);
+        Assert.Equal(crossHair.position, crossHair.GetComponent<LineRenderer>().GetPosition(0));
+        Assert.Equal(wizard.position, crossHair.GetComponent<LineRenderer>().GetPosition(1));
+
+        PlayRound(game, "P1");
+        var fireball = Assert.Single(Named("Attack"));
+        var frames = 0;
+        for (; Named("Attack").Length == 1 && frames < 20; frames++)
+        {
+            var from = fireball.position;
+            Engine.Step();
+            Assert.InRange((fireball.position - from).magnitude, 0f, 0.5001f);
+            Assert.Equal(from.y, fireball.position.y);
+        }
+        Assert.InRange(frames, 12, 13);
+    }
+
+    // J11
+    [Fact]
+    public void TentaclesAndExplosionsFollowTheRound()
+    {
+        // the demon's first target is P2, to the right: not straight ahead
+        UnityEngine.Random.InitState(1);
+        var game = Start();
+        var demon = game.demon.transform;
+        var tentacles = demon.Find("MonsterBody").Cast<Transform>().ToArray();
+        Assert.Equal(4, tentacles.Select(t => t.GetComponent<Animator>().GetFloat("StartTime")).Distinct().Count());
+
+        PlayRound(game, "P1");
+        Step(40);
+        var target = game.Enemy.Targets[0].wizard.transform;
+        Assert.Equal("P2", target.name);
+        var aim = Quaternion.LookRotation(Vector3.ProjectOnPlane(target.position * 0.95f - demon.position, Vector3.up), Vector3.up);
+        Assert.All(tentacles, t =>
+        {
+            Assert.Equal("Attack", t.GetComponent<Animator>().state);
+            AssertTurned(aim, t.localRotation);
+        });
+        var hits = Named("HitExplo").Select(e => e.position).ToArray();
+        Assert.Contains(demon.position, hits);
+        Assert.Contains(target.position, hits);
+        Assert.Contains(demon.position, Named("HealExplo").Select(e => e.position));
+    }
+
     /// <summary>
     /// Builds the scene on an empty stand-in and steps its first frame.
     /// </summary>
@@ -107,6 +277,36 @@ public class JobTests
         var game = Scene.Build(ai);
         Engine.Step();
         return game;
+    }
+
+    /// <summary>
+    /// Plays a round from where the game stands: the players named enter the demon's sequence in the
+    /// input window, and the round resolves.
+    /// </summary>
+    private static void PlayRound(GameManagerBehaviour game, params string[] players)
+    {
+        StepUntil(() => game.RoundState == 2);
+        foreach (var key in game.Enemy.KeyToPressToDamage)
+        {
+            foreach (var player in players)
+                Input.SetAxis(player + " " + key, 1f);
+            Step(2);
+            foreach (var player in players)
+                Input.SetAxis(player + " " + key, 0f);
+            Engine.Step();
+        }
+        StepUntil(() => game.RoundState == 0);
+    }
+
+    /// <summary>
+    /// Holds a button for frames, then lets go for a frame.
+    /// </summary>
+    private static void Press(string axis, int frames)
+    {
+        Input.SetAxis(axis, 1f);
+        Step(frames);
+        Input.SetAxis(axis, 0f);
+        Engine.Step();
     }
 
     private static void NextRound(GameManagerBehaviour game)
@@ -129,18 +329,16 @@ public class JobTests
         var frames = 0;
         for (; !done(); frames++)
         {
-            Assert.True(frames < 1000, "no change in 1000 frames");
+            Assert.True(frames < 2000, "no change in 2000 frames");
             Engine.Step();
         }
         return frames;
     }
 
-    private static ProjectileBehaviour[] Projectiles(string name)
-    {
-        return UnityEngine.Object.FindObjectsOfType<ProjectileBehaviour>().Where(p => p.name == name).ToArray();
-    }
-
-    private static Transform[] Explosions(string name)
+    /// <summary>
+    /// The objects of that name in the scene, as projectiles and explosions are named after their prefab.
+    /// </summary>
+    private static Transform[] Named(string name)
     {
         return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name).ToArray();
     }
@@ -162,5 +360,13 @@ public class JobTests
             Console.SetOut(console);
         }
         return speaker.ToString();
+    }
+
+    /// <summary>
+    /// Passes when both rotations turn alike; q and -q are the same turn.
+    /// </summary>
+    private static void AssertTurned(Quaternion expected, Quaternion actual)
+    {
+        Assert.Equal(1f, Math.Abs(expected.x * actual.x + expected.y * actual.y + expected.z * actual.z + expected.w * actual.w), 3);
     }
 }
