@@ -130,7 +130,7 @@ public static class Scene
                 field.SetValue(behaviour, new Texture {name = field.Name == "NoTexture" ? "none" : field.Name.Substring(0, 1)});
             else if (field.FieldType == typeof(AudioClip))
                 field.SetValue(behaviour, new AudioClip {name = field.Name});
-            else if (field.FieldType == typeof(Transform) && field.Name != "monster")
+            else if (field.FieldType == typeof(Transform))
                 field.SetValue(behaviour, prefabs.transform.Find(field.Name.Replace("Prefab", "")));
             else if (field.FieldType == typeof(HealthBarBehaviour))
                 field.SetValue(behaviour, behaviour.transform.Find("HealthBar").GetComponent<HealthBarBehaviour>());

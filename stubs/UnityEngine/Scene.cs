@@ -204,8 +204,11 @@ namespace UnityEngine
         public static void Step()
         {
             var behaviours = components.OfType<MonoBehaviour>().Where(b => b.gameObject.activeInHierarchy).ToList();
-            foreach (var behaviour in behaviours.Where(started.Add).ToList())
-                Call(behaviour, "Start");
+            foreach (var behaviour in behaviours)
+            {
+                if (started.Add(behaviour))
+                    Call(behaviour, "Start");
+            }
             foreach (var method in new[] {"FixedUpdate", "Update"})
             {
                 foreach (var behaviour in behaviours.Where(b => b.gameObject.activeInHierarchy))
