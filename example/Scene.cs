@@ -22,27 +22,27 @@ public static class Scene
     {
         var prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
-        var crystal = Child(prefabs, "Crystal", new Vector3());
-        Child(crystal, "Model", new Vector3()).AddComponent<MeshRenderer>();
+        var crystal = Child(prefabs, "Crystal");
+        Child(crystal, "Model").AddComponent<MeshRenderer>();
         foreach (var name in new[] {"Attack", "Heal", "Dark"})
-            Child(prefabs, name, new Vector3()).AddComponent<ProjectileBehaviour>();
+            Child(prefabs, name).AddComponent<ProjectileBehaviour>();
         foreach (var name in new[] {"HealExplo", "HitExplo", "DeathExplo"})
-            Child(prefabs, name, new Vector3());
+            Child(prefabs, name);
 
         var demonObject = Figure("Demon", new Vector3(), crystal, 20);
-        var body = Child(demonObject, "MonsterBody", new Vector3());
+        var body = Child(demonObject, "MonsterBody");
         for (var i = 0; i < 4; i++)
-            Child(body, "Tentacle", new Vector3()).AddComponent<Animator>();
+            Child(body, "Tentacle").AddComponent<Animator>();
         Child(demonObject, "DarkSpawn", new Vector3(0f, 2f, 0f));
         var demon = demonObject.AddComponent<DemonBehaviour>();
 
         var wizards = PlayerNames.Select((name, i) =>
         {
             var wizard = Figure(name, PlayerPositions[i], crystal, 3);
-            var wizardBody = Child(wizard, "Wizard Body", new Vector3());
-            Child(wizardBody, "Model", new Vector3()).AddComponent<Animator>();
+            var wizardBody = Child(wizard, "Wizard Body");
+            Child(wizardBody, "Model").AddComponent<Animator>();
             Child(wizardBody, "MagicSpawn", new Vector3(0f, 1f, 0f));
-            var crossHair = Child(wizard, "CrossHair", new Vector3());
+            var crossHair = Child(wizard, "CrossHair");
             crossHair.AddComponent<LineRenderer>();
             crossHair.AddComponent<CrossHairBehaviour>();
             return wizard.AddComponent<WizardBehaviour>();
@@ -67,12 +67,12 @@ public static class Scene
         game.demon = demon;
         game.Players = PlayerNames.Select(name =>
         {
-            var player = Child(manager, name + " State", new Vector3()).AddComponent<PlayerStateBehaviour>();
+            var player = Child(manager, name + " State").AddComponent<PlayerStateBehaviour>();
             player.PlayerName = name;
             player.isAI = ai.Contains(name);
             return player;
         }).ToArray();
-        game.Enemy = Child(manager, "Demon State", new Vector3()).AddComponent<DemonStateBehaviour>();
+        game.Enemy = Child(manager, "Demon State").AddComponent<DemonStateBehaviour>();
         return game;
     }
 
@@ -108,8 +108,8 @@ public static class Scene
         figure.transform.position = position;
         figure.AddComponent<AudioSource>();
         var billboard = Child(figure, "Billboard", new Vector3(0f, 3f, 0f));
-        Child(billboard, "ButtonBillboard", new Vector3()).AddComponent<MeshRenderer>();
-        var bar = Child(figure, "HealthBar", new Vector3()).AddComponent<HealthBarBehaviour>();
+        Child(billboard, "ButtonBillboard").AddComponent<MeshRenderer>();
+        var bar = Child(figure, "HealthBar").AddComponent<HealthBarBehaviour>();
         bar.count = count;
         bar.xRad = count / 5f + 1f;
         bar.zRad = count / 10f + 1f;
@@ -137,7 +137,7 @@ public static class Scene
         }
     }
 
-    private static GameObject Child(GameObject parent, string name, Vector3 offset)
+    private static GameObject Child(GameObject parent, string name, Vector3 offset = default)
     {
         var child = new GameObject(name);
         child.transform.parent = parent.transform;
