@@ -34,9 +34,8 @@ public class DemonStateBehaviour : MonoBehaviour {
         Demon.HealthBar.SetValue(Health);
         Demon.TakeDamage();
 
-        if (Health <= 0) {
-            // Die only plays the death effect and can fire again on every later hit while health
-            // stays at or below 0.
+        if (Health <= 0 && Health + damage > 0) {
+            // Die only plays the death effect, on the hit that takes health to 0 or below.
             Demon.Die();
         }
     }
