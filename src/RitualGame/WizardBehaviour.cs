@@ -92,33 +92,33 @@ namespace RitualGame
 
         public void PointAtTarget(int target)
         {
-            var role = targetFromIndex(target);
+            var targetTransform = targetFromIndex(target);
             // Uses the same 95% and horizontal-plane aim as the demon.
             targetRotation = Quaternion.LookRotation(
-                Vector3.ProjectOnPlane(role.position*0.95f - transform.position, Vector3.up), Vector3.up);
-            transform.Find("CrossHair").GetComponent<CrossHairBehaviour>().targetTransform(role);
+                Vector3.ProjectOnPlane(targetTransform.position*0.95f - transform.position, Vector3.up), Vector3.up);
+            transform.Find("CrossHair").GetComponent<CrossHairBehaviour>().targetTransform(targetTransform);
         }
 
         public void ShootAtTarget(int target)
         {
-            var role = targetFromIndex(target);
-            shootPrefab(AttackPrefab, role);
+            var targetTransform = targetFromIndex(target);
+            shootPrefab(AttackPrefab, targetTransform);
         }
 
         public void HealAtTarget(int target)
         {
-            var role = targetFromIndex(target);
-            shootPrefab(HealPrefab, role);
+            var targetTransform = targetFromIndex(target);
+            shootPrefab(HealPrefab, targetTransform);
         }
 
         private void shootPrefab(Transform prefab, Transform target)
         {
-            var role = transform.Find("Wizard Body").Find("Model").gameObject;
+            var model = transform.Find("Wizard Body").Find("Model").gameObject;
             // Plays the attack animation for heals as well as attacks.
-            role.GetComponent<Animator>().CrossFade("Attack", 0.1f);
-            var attack = (Transform)
+            model.GetComponent<Animator>().CrossFade("Attack", 0.1f);
+            var projectile = (Transform)
                 Instantiate(prefab, transform.Find("Wizard Body").Find("MagicSpawn").position, Quaternion.identity);
-            attack.gameObject.GetComponent<ProjectileBehaviour>().target = target;
+            projectile.gameObject.GetComponent<ProjectileBehaviour>().target = target;
         }
 
 
