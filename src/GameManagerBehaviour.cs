@@ -392,30 +392,27 @@ public class GameManagerBehaviour : MonoBehaviour {
     public int GetPlayerTarget(PlayerStateBehaviour player, DemonStateBehaviour demon, PlayerStateBehaviour[] players)
     {
         var target = 1;
-        // The 99 is overwritten at once by players[0].Health.
-        var healthCalc = (float)99;
-        healthCalc = players[0].Health;
+        float lowestHealth = players[0].Health;
 
         for (var i = 0; i < players.Length; i++)
         {
-            if (players[i].Health < healthCalc)
+            if (players[i].Health < lowestHealth)
             {
                 target = i + 1;
-                healthCalc = players[i].Health;
+                lowestHealth = players[i].Health;
             }
         }
 
-        if (healthCalc <= 2)
+        if (lowestHealth <= 2)
             return target;
         return 0; //demon hp is 20
     }
 
     public string GetPlayerKeyInput(string target)
     {
-        string[] c = {"X", "Y", "A", "B"};
         //to make a little less random and more informed
         if (UnityEngine.Random.Range(0, 100) <= 80) 
             return target;
-        return c[UnityEngine.Random.Range(0, 4)];
+        return keys[UnityEngine.Random.Range(0, 4)];
     }
 }

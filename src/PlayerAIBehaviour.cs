@@ -21,29 +21,28 @@ public class PlayerAIBehaviour : MonoBehaviour {
     /// </summary>
     public int GetPlayerTarget(PlayerStateBehaviour player, DemonStateBehaviour demon, PlayerStateBehaviour[] players) {
         int target = 1;
-        float healthCalc = 99;
-        healthCalc = players[0].Health;
+        float lowestHealth = players[0].Health;
 
         for (int i=0;i<players.Length;i++) {
-            if (players[i].Health < healthCalc) {
+            if (players[i].Health < lowestHealth) {
                 target = i + 1;
-                healthCalc = players[i].Health;
+                lowestHealth = players[i].Health;
             }
         }
 
-        if (healthCalc <= 2)
+        if (lowestHealth <= 2)
             return target;
         else
             return 0; //demon hp is 20
     }
 
     public string GetPlayerKeyInput(string target) {
-        string[] cs = new string[]{"X", "Y", "A", "B"};
+        string[] keys = new string[]{"X", "Y", "A", "B"};
         // Range(0, 100) with <= 80 gives an 81% chance of the full correct sequence.
         if (Random.Range(0, 100) <= 80) //to make a little less random and more informed
             return target;
         else
-            return cs[Random.Range(0, 4)];
+            return keys[Random.Range(0, 4)];
     }
 
 }
