@@ -199,15 +199,14 @@ public class GameManagerBehaviour : MonoBehaviour {
             // Works out which key of the sequence is due from the time that has passed in state 2.
             var segments = Enemy.KeyToPressToDamage.ToCharArray();
             var timeSegment = roundLength / segments.Length;
-            var i = segments.Length;
 
             // With 3 s and 3 keys, 1.2 s elapsed gives segment 1.
-            var segment = (int) (i * Math.Abs(currentRoundStateTimer - roundLength) / roundLength);
+            var segment = (int) (segments.Length * Math.Abs(currentRoundStateTimer - roundLength) / roundLength);
 
 
-            // currentKeyDemonShown stops the same key from being redrawn each tick; segment < i
-            // guards against passing the end once time runs out.
-            if (currentKeyDemonShown != segment && segment < i)
+            // currentKeyDemonShown stops the same key from being redrawn each tick; segment <
+            // segments.Length guards against passing the end once time runs out.
+            if (currentKeyDemonShown != segment && segment < segments.Length)
             {
                 Enemy.Demon.ClearButton();
                 Enemy.Demon.ShowButton(segments[segment].ToString(), (float) (timeSegment * 0.95));
@@ -236,7 +235,7 @@ public class GameManagerBehaviour : MonoBehaviour {
     }
     
     /// <summary>
-    /// The rose side effects update
+    /// Applies the round's side effects
     /// </summary>
     private void RoundUpdate()
     {
@@ -251,8 +250,7 @@ public class GameManagerBehaviour : MonoBehaviour {
                     {
                         // Damage
                         player.wizard.ShootAtTarget(0);
-                        AudioSource p = player.wizard.gameObject.GetComponent<AudioSource>();
-                        p.PlayOneShot(wizardThrowFireball);
+                        player.wizard.gameObject.GetComponent<AudioSource>().PlayOneShot(wizardThrowFireball);
 
                         Enemy.TakeDamage(player.Damage);
                         Enemy.Demon.TakeDamage();
@@ -263,32 +261,29 @@ public class GameManagerBehaviour : MonoBehaviour {
                         player.wizard.HealAtTarget(0);
                         Enemy.Heal(player.Damage*2);
                         Enemy.Demon.TakeHeal();
-                        AudioSource m = Enemy.Demon.gameObject.GetComponent<AudioSource>();
                         int r = UnityEngine.Random.Range(0, 10);
                         // Range(0, 10) tops out at 9, so this heal sound plays on one heal in ten.
                         if (r > 8)
                         {
-                            m.PlayOneShot(monsterHeal);
+                            Enemy.Demon.gameObject.GetComponent<AudioSource>().PlayOneShot(monsterHeal);
                         }
                     }
                 }                
-                else // Players[i].isTargetingDemon == false
+                else // player.isTargetingDemon == false
                 {
                     if (player.currentKeyPressed == Enemy.KeyToPressToDamage)
                     {
                         // heal player
                         player.wizard.HealAtTarget(IndexOfPlayer(player.Target));
                         player.Target.Heal(player.Damage);
-                        AudioSource h = player.Target.wizard.gameObject.GetComponent<AudioSource>();
-                        h.PlayOneShot(wizardHeal);
+                        player.Target.wizard.gameObject.GetComponent<AudioSource>().PlayOneShot(wizardHeal);
                     }
                     else
                     {
                         // damage player
                         player.wizard.ShootAtTarget(IndexOfPlayer(player.Target));
                         player.Target.TakeDamage(player.Damage);
-                        AudioSource h = player.Target.wizard.gameObject.GetComponent<AudioSource>();
-                        h.PlayOneShot(wizardScream);
+                        player.Target.wizard.gameObject.GetComponent<AudioSource>().PlayOneShot(wizardScream);
                     }
                 }
             }
@@ -298,8 +293,7 @@ public class GameManagerBehaviour : MonoBehaviour {
                 // dead.
                 if (!player.hasDied)
                 {
-                    AudioSource p = player.wizard.gameObject.GetComponent<AudioSource>();
-                    p.PlayOneShot(wizardDies);
+                    player.wizard.gameObject.GetComponent<AudioSource>().PlayOneShot(wizardDies);
                 }
                 player.hasDied = true;
             }
@@ -330,8 +324,7 @@ public class GameManagerBehaviour : MonoBehaviour {
         {
             if (!Enemy.hasDied)
             {
-                AudioSource p = Enemy.Demon.gameObject.GetComponent<AudioSource>();
-                p.PlayOneShot(demonDies);
+                Enemy.Demon.gameObject.GetComponent<AudioSource>().PlayOneShot(demonDies);
             }
             Enemy.hasDied = true;
 
