@@ -9,12 +9,11 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job of the game (../shared/JOBS.md), each on the scene from example/ with the
+/// One test a job of the game, each on the scene from example/ with the
 /// stand-in's frames stepped and the controller axes set where a player would press.
 /// </summary>
 public class JobTests
 {
-    // J1
     [Fact]
     public void StartJoinsEachPlayerToItsWizardAndLightsTheHealthBars()
     {
@@ -26,7 +25,7 @@ public class JobTests
         Assert.Equal(1, game.Round);
     }
 
-    // J2, with the sequence length per round and its cap of 5
+    // Also checks the sequence length per round and its cap of 5
     [Fact]
     public void EachStateLastsRoundLengthAndTheSequenceGrowsWithTheRounds()
     {
@@ -52,7 +51,6 @@ public class JobTests
         Assert.Equal(new[] {1, 2, 2, 2, 3, 3, 3, 4, 4, 4, 5, 5, 5, 5}, lengths);
     }
 
-    // J3
     [Fact]
     public void TheDemonShowsEachKeyOfItsSequenceForAnEqualShareOfTheState()
     {
@@ -69,7 +67,7 @@ public class JobTests
         Assert.InRange(shown.Count(key => key == keys[0]), 74, 76);
     }
 
-    // J4, with a press held for many frames counting once
+    // Also checks a press held for many frames counting once
     [Fact]
     public void ButtonsAreTakenOnceAPressInTheInputWindowOnly()
     {
@@ -87,7 +85,7 @@ public class JobTests
         Assert.True(string.IsNullOrEmpty(game.Players[1].currentKeyPressed));
     }
 
-    // J5, with a diagonal stick aiming at the demon
+    // Also checks a diagonal stick aiming at the demon
     [Fact]
     public void TheStickAimsAtAnAllyAndTheWizardTurnsToIt()
     {
@@ -108,7 +106,7 @@ public class JobTests
         Assert.True(game.Players[2].isTargetingDemon);
     }
 
-    // J6, with a wrong sequence at the demon healing it by twice the damage
+    // Also checks a wrong sequence at the demon healing it by twice the damage
     [Fact]
     public void RightAndWrongSequencesHitOrHealTheirTargets()
     {
@@ -130,7 +128,7 @@ public class JobTests
         Assert.Contains(game.wizards[1].transform.position, Named("HealExplo").Select(e => e.position));
     }
 
-    // J7, with each death sound played once, the demon's heal sound now and then, and rounds that
+    // Also checks each death sound played once, the demon's heal sound now and then, and rounds that
     // go on when nobody is alive
     [Fact]
     public void TheDemonShootsItsTargetUntilAllFallAndTheRoundsGoOn()
@@ -159,7 +157,7 @@ public class JobTests
         Assert.Contains("sound monsterHeal from Demon", heard);
     }
 
-    // J7: a dead demon stops attacking, and its death sound plays once
+    // Also checks that its death sound plays once
     [Fact]
     public void ADeadDemonStopsAttacking()
     {
@@ -176,7 +174,7 @@ public class JobTests
         Assert.Contains(game.demon.transform.position, Named("DeathExplo").Select(e => e.position));
     }
 
-    // J8, with PlayerAIBehaviour's copy of the rule
+    // Also checks PlayerAIBehaviour's copy of the rule
     [Fact]
     public void AiPlayersHealTheWeakestPlayerAndHoldThatAim()
     {
@@ -193,7 +191,6 @@ public class JobTests
         Assert.True(weakest.Health > 2);
     }
 
-    // J9
     [Fact]
     public void HealthBarsPlaceTheirCrystalsOnAnEllipseAndLightTheFirstValue()
     {
@@ -214,7 +211,6 @@ public class JobTests
         }
     }
 
-    // J10
     [Fact]
     public void TheCrosshairEasesToItsTargetAndProjectilesFlyToTheirs()
     {
@@ -241,7 +237,6 @@ public class JobTests
         Assert.InRange(frames, 12, 13);
     }
 
-    // J11
     [Fact]
     public void TentaclesAndExplosionsFollowTheRound()
     {
