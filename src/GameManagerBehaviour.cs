@@ -67,7 +67,7 @@ public class GameManagerBehaviour : MonoBehaviour {
     }
     
     /// <summary>
-    /// Maps each player a buttons pressed and lockout action is already taken for this step
+    /// Maps each player's pressed button and stick aim, unless locked out for this step
     /// </summary>
     private void MapInput()
     {
