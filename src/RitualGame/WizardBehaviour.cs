@@ -101,14 +101,12 @@ namespace RitualGame
 
         public void ShootAtTarget(int target)
         {
-            var targetTransform = targetFromIndex(target);
-            shootPrefab(AttackPrefab, targetTransform);
+            shootPrefab(AttackPrefab, targetFromIndex(target));
         }
 
         public void HealAtTarget(int target)
         {
-            var targetTransform = targetFromIndex(target);
-            shootPrefab(HealPrefab, targetTransform);
+            shootPrefab(HealPrefab, targetFromIndex(target));
         }
 
         private void shootPrefab(Transform prefab, Transform target)
